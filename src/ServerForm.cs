@@ -1,0 +1,28 @@
+using System.Windows.Forms;
+using Opc;
+using Opc.Da;
+using URL = Opc.URL;
+using BelneLia.AlroNo;
+
+namespace BelneLia.AlroNo
+{
+    #region Event Handler Definitions
+    /// <summary>
+    /// eleement selected eventhandler.
+    /// </summary>
+    /// <param name="element">selected element.</param>
+    public delegate void ElementSelected_EventHandler(BrowseElement element);
+
+    /// <summary>
+    /// item picked eventhandler.
+    /// </summary>
+    /// <param name="itemID">selected item.</param>
+    public delegate void ItemPicked_EventHandler(ItemIdentifier itemID);
+
+    /// <summary>
+    /// server page eventhandler.
+    /// </summary>
+    /// <param name="server">selected server page.</param>
+    public delegate void ServerPicked_EventHandler(Opc.Server server);
+    #endregion
+}
