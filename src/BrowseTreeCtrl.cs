@@ -304,6 +304,11 @@ namespace BelneLia.AlroNo
 					server.Connect(FindConnectData(node));
 				}
 
+				if (ServerPicked != null)
+				{
+					ServerPicked(server);
+				}
+
 				Browse(node);
 			}
 			catch (Exception)
@@ -409,6 +414,9 @@ namespace BelneLia.AlroNo
 						branch.ImageIndex         = Resources.IMAGE_LOCAL_SERVER;
 						branch.SelectedImageIndex = Resources.IMAGE_LOCAL_SERVER;
 						branch.Tag                = server;
+
+						// add empty node to make the server expandable, so expanding connects it.
+						branch.Nodes.Add(new TreeNode());
 
 						node.Nodes.Add(branch);
 					}
@@ -984,6 +992,9 @@ namespace BelneLia.AlroNo
 								branch.ImageIndex         = branch.SelectedImageIndex = Resources.IMAGE_LOCAL_SERVER;
 								branch.Tag                = server;
 
+								// add empty node to make the server expandable, so expanding connects it.
+								branch.Nodes.Add(new TreeNode());
+
 								node.Nodes.Add(branch);
 							}
 						}
@@ -1014,6 +1025,13 @@ namespace BelneLia.AlroNo
 					// clear what they show.
 					ElementSelected(null);
 				}
+			}
+
+			ItemIdentifier itemID = SelectedItem;
+
+			if (itemID != null && ItemPicked != null)
+			{
+				ItemPicked(itemID);
 			}
 		}
 		#endregion
