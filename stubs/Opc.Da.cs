@@ -110,6 +110,7 @@ namespace Opc.Da
 		/// </summary>
 		public BrowseElement[] BrowseNext(ref BrowsePosition position)
 		{
+			// Remote throws when not connected.
 			SimulatedNetwork.Entry remote = Remote;
 			position = null;
 			return new BrowseElement[0];

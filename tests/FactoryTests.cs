@@ -14,8 +14,8 @@ namespace BelneLia.AlroNo.Tests
 		[Fact]
 		public void GetServerForURL_GivesEachSchemesServerAndRejectsOthers()
 		{
-			Assert.Equal(typeof(Opc.Da.Server), Factory.GetServerForURL(new URL("http://host/Xml")).GetType());
-			Assert.Equal(typeof(Opc.Da.Server), Factory.GetServerForURL(new URL("opcda://host/Da")).GetType());
+			Assert.IsType<Opc.Da.Server>(Factory.GetServerForURL(new URL("http://host/Xml")));
+			Assert.IsType<Opc.Da.Server>(Factory.GetServerForURL(new URL("opcda://host/Da")));
 			Assert.IsType<Opc.Ae.Server>(Factory.GetServerForURL(new URL("opcae://host/Ae")));
 			Assert.IsType<Opc.Hda.Server>(Factory.GetServerForURL(new URL("opchda://host/Hda")));
 			Assert.IsType<Opc.Dx.Server>(Factory.GetServerForURL(new URL("opcdx://host/Dx")));
