@@ -156,7 +156,7 @@ namespace BelneLia.AlroNo
 				{
 					ItemProperty element = (ItemProperty)node.Tag;
 
-					if (element.ItemName != null && ItemPicked != null)
+					if (element.ItemName != null)
 					{
 						return new ItemIdentifier(element.ItemPath, element.ItemName);
 					}
@@ -801,6 +801,7 @@ namespace BelneLia.AlroNo
 			if (m_discovery != null)
 			{
 				m_discovery.Dispose();
+				m_discovery = null;
 			}
 
 			m_localServers = null;
@@ -929,14 +930,14 @@ namespace BelneLia.AlroNo
 			TreeNode selection = BrowseTV.SelectedNode;
 
 			// Refresh re-enumerates hosts for Local Network, servers for a host, and the address
-			// space for anything else.
+			// space for anything else, the single-server root included.
 			if (selection == m_localNetwork)
 			{
 				BrowseNetwork(selection);
 				return;
 			}
 
-			if (IsHostNode(selection))
+			if (IsHostNode(selection) && !IsServerNode(selection))
 			{
 				BrowseServers(selection);
 				return;

@@ -66,11 +66,11 @@ namespace BelneLia.AlroNo
 
             Opc.Da.BrowsePosition position = null;
 
-            // Only the first batch of children is read; the continuation position is not used
-            // afterwards.
+            // Each batch of children is read in turn until the server returns no continuation
+            // position.
             BrowseElement[] children = server.Browse(parentItemID, m_filters, out position);
 
-            if (children != null)
+            while (children != null)
             {
                 foreach (BrowseElement child in children)
                 {
@@ -87,6 +87,8 @@ namespace BelneLia.AlroNo
                         Browse(server, child, m_filters, items);
                     }
                 }
+
+                children = (position != null) ? server.BrowseNext(ref position) : null;
             }
         }
     }

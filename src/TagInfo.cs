@@ -116,21 +116,21 @@ namespace BelneLia.AlroNo
             foreach (ItemProperty property in item.Properties)
             {
                 // Timestamp and Value keep the raw property object, while the following string
-                // fields use ToString and throw if that property's value is null.
+                // fields use ToString and stay null if that property's value is null.
                 if (String.Equals(property.Description, "Item timestamp", StringComparison.OrdinalIgnoreCase))
                     this.Timestamp = property.Value;
                 else if (String.Equals(property.Description, "Item value", StringComparison.OrdinalIgnoreCase))
                     this.Value = property.Value;
                 else if (String.Equals(property.Description, "Item quality", StringComparison.OrdinalIgnoreCase))
-                    this.Quality = property.Value.ToString();
+                    this.Quality = property.Value?.ToString();
                 else if (String.Equals(property.Description, "Item description", StringComparison.OrdinalIgnoreCase))
-                    this.Description = property.Value.ToString();
+                    this.Description = property.Value?.ToString();
                 else if (String.Equals(property.Description, "Object class this item belongs to", StringComparison.OrdinalIgnoreCase))
-                    this.ClassType = property.Value.ToString();
+                    this.ClassType = property.Value?.ToString();
                 else if (String.Equals(property.Description, "EU units", StringComparison.OrdinalIgnoreCase))
-                    this.EU_Unit = property.Value.ToString();
+                    this.EU_Unit = property.Value?.ToString();
                 else if (String.Equals(property.Description, "Item access rights", StringComparison.OrdinalIgnoreCase))
-                    this.AccessRights = property.Value.ToString();
+                    this.AccessRights = property.Value?.ToString();
                 else if (String.Equals(property.Description, "Item Canonical DataType", StringComparison.OrdinalIgnoreCase))
                     this.DataType = (Type)property.Value;
             }

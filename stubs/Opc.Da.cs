@@ -27,6 +27,7 @@ namespace Opc.Da
 	{
 		public PropertyID[] PropertyIDs { get; set; }
 		public bool ReturnPropertyValues { get; set; }
+		public int MaxElementsReturned { get; set; }
 	}
 
 	/// <summary>
@@ -34,6 +35,8 @@ namespace Opc.Da
 	/// </summary>
 	public class BrowsePosition
 	{
+		internal BrowseElement[] Rest;
+		internal BrowseFilters Filters;
 	}
 
 	/// <summary>
@@ -81,20 +84,20 @@ namespace Opc.Da
 		}
 
 		/// <summary>
-		/// Returns all children of the item (the root for null) at once, so position stays null.
+		/// Returns the children of the item (the root for null), in batches when the filters set a
+		/// maximum.
 		/// </summary>
 		public BrowseElement[] Browse(ItemIdentifier itemID, BrowseFilters filters, out BrowsePosition position)
 		{
 			SimulatedNetwork.Entry remote = Remote;
 			List<BrowseElement> children;
-			position = null;
 
 			if (!remote.Children.TryGetValue((itemID == null) ? "" : itemID.ItemName, out children))
 			{
-				return new BrowseElement[0];
+				children = new List<BrowseElement>();
 			}
 
-			return children.Select(child => new BrowseElement
+			return Batch(children.Select(child => new BrowseElement
 			{
 				Name        = child.Name,
 				ItemName    = child.ItemName,
@@ -102,18 +105,27 @@ namespace Opc.Da
 				IsItem      = child.IsItem,
 				HasChildren = child.ItemName != null && remote.Children.ContainsKey(child.ItemName),
 				Properties  = (filters == null || filters.PropertyIDs == null) ? null : Select(child, filters.PropertyIDs, filters.ReturnPropertyValues)
-			}).ToArray();
+			}).ToArray(), filters, out position);
 		}
 
 		/// <summary>
-		/// Continues a browse; Browse returns everything at once, so nothing is left.
+		/// Returns the next batch of a browse; position becomes null after the last one.
 		/// </summary>
 		public BrowseElement[] BrowseNext(ref BrowsePosition position)
 		{
 			// Remote throws when not connected.
 			SimulatedNetwork.Entry remote = Remote;
-			position = null;
-			return new BrowseElement[0];
+			return Batch(position.Rest, position.Filters, out position);
+		}
+
+		/// <summary>
+		/// The first MaxElementsReturned elements (all for 0), and a position for the rest if any.
+		/// </summary>
+		private static BrowseElement[] Batch(BrowseElement[] elements, BrowseFilters filters, out BrowsePosition position)
+		{
+			int count = (filters == null || filters.MaxElementsReturned <= 0) ? elements.Length : Math.Min(filters.MaxElementsReturned, elements.Length);
+			position  = (count < elements.Length) ? new BrowsePosition { Rest = elements.Skip(count).ToArray(), Filters = filters } : null;
+			return elements.Take(count).ToArray();
 		}
 
 		/// <summary>

@@ -98,7 +98,7 @@ namespace BelneLia.AlroNo.Tests
 		}
 
 		[Fact]
-		public void Refresh_RereadsTheHostsServers()
+		public void Refresh_RereadsTheHostsServersOrTheSingleServersAddressSpace()
 		{
 			ShowAllServers();
 			Plant.Add("opcda://localhost/Test.Late", Specification.COM_DA_30);
@@ -108,6 +108,11 @@ namespace BelneLia.AlroNo.Tests
 			Click("&Refresh");
 
 			Assert.Contains("Test.Late", Plant.Texts(Root("Local Servers")));
+
+			m_control.ShowSingleServer(Factory.GetServerForURL(new URL(Plant.DaUrl)), Plant.Filters);
+			m_control.View.SelectedNode = Root("Test.Da");
+			Click("&Refresh");
+			Assert.Equal(new[] { "Line", "Counter" }, Plant.Texts(Root("Test.Da")));
 		}
 
 		[Theory]

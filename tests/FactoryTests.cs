@@ -31,8 +31,11 @@ namespace BelneLia.AlroNo.Tests
 			List<BrowseElement> items = new List<BrowseElement>();
 
 			Factory.Browse(server, null, Plant.Filters, items);
+			List<BrowseElement> batchedItems = new List<BrowseElement>();
+			Factory.Browse(server, null, new BrowseFilters { MaxElementsReturned = 1 }, batchedItems);
 
 			Assert.Equal(new[] { "Line.Speed", "Line.Motor.Current", "Counter" }, items.Select(item => item.ItemName));
+			Assert.Equal(items.Select(item => item.ItemName), batchedItems.Select(item => item.ItemName));
 		}
 
 		[Fact]
@@ -46,6 +49,10 @@ namespace BelneLia.AlroNo.Tests
 
 			Assert.Equal(new object[] { "Tank.Level", "Plant", 7, "good", DateTime.MinValue, "pump", "analog", "bar", "readable", typeof(int) },
 				new object[] { tag.Tag, tag.TagPath, tag.Value, tag.Quality, tag.Timestamp, tag.Description, tag.ClassType, tag.EU_Unit, tag.AccessRights, tag.DataType });
+
+			element.Properties = descriptions.Select(description => new ItemProperty { Description = description }).ToArray();
+			tag = new TagInfo(element);
+			Assert.Equal(new object[10], new object[] { null, null, tag.Value, tag.Quality, tag.Timestamp, tag.Description, tag.ClassType, tag.EU_Unit, tag.AccessRights, tag.DataType });
 		}
 
 		[Fact]
