@@ -52,7 +52,7 @@ namespace BelneLia.AlroNo.Tests
 
 			element.Properties = descriptions.Select(description => new ItemProperty { Description = description }).ToArray();
 			tag = new TagInfo(element);
-			Assert.Equal(new object[10], new object[] { null, null, tag.Value, tag.Quality, tag.Timestamp, tag.Description, tag.ClassType, tag.EU_Unit, tag.AccessRights, tag.DataType });
+			Assert.Equal(new object[8], new object[] { tag.Value, tag.Quality, tag.Timestamp, tag.Description, tag.ClassType, tag.EU_Unit, tag.AccessRights, tag.DataType });
 		}
 
 		[Fact]
