@@ -80,7 +80,7 @@ namespace BelneLia.AlroNo
             // 
             // RefreshMI
             // 
-            this.RefreshMI.Index = 1;
+            this.RefreshMI.Index = 0;
             this.RefreshMI.Text = "&Refresh";
             this.RefreshMI.Click += new System.EventHandler(this.RefreshMI_Click);
             // 
@@ -583,14 +583,14 @@ namespace BelneLia.AlroNo
 				{
 					foreach (ItemPropertyCollection collection in properties)
 					{
-						foreach (ItemProperty property in (ArrayList)collection)
+						foreach (ItemProperty property in collection)
 						{
 							AddItemProperty(node, property);
 						}
 						
 						// Only one item is requested, so this caches that item's properties on the
 						// element for later Browse and AddBrowseElement calls.
-						element.Properties = (Opc.Da.ItemProperty[])((ArrayList)collection).ToArray(typeof(Opc.Da.ItemProperty));
+						element.Properties = (ItemProperty[])collection.ToArray(typeof(ItemProperty));
 					}
 				}
 					
@@ -700,18 +700,14 @@ namespace BelneLia.AlroNo
 		{
 			TreeNode branch = new TreeNode(element.Name);
 
-			int imageIndex;
-
 			if (element.IsItem)
 			{
-				branch.SelectedImageIndex = imageIndex = Resources.IMAGE_YELLOW_SCROLL;
+				branch.ImageIndex = branch.SelectedImageIndex = Resources.IMAGE_YELLOW_SCROLL;
 			}
 			else
 			{
-				branch.SelectedImageIndex = imageIndex = Resources.IMAGE_CLOSED_YELLOW_FOLDER;
+				branch.ImageIndex = branch.SelectedImageIndex = Resources.IMAGE_CLOSED_YELLOW_FOLDER;
 			}
-
-			branch.ImageIndex = imageIndex;
 			
 			branch.Tag = element;
 
@@ -782,8 +778,6 @@ namespace BelneLia.AlroNo
 			}
 
 			parent.Nodes.Add(branch);
-
-			return;
 		}
 
 		/// <summary>
@@ -805,7 +799,7 @@ namespace BelneLia.AlroNo
 			}
 
 			m_localServers = null;
-			m_localNetwork = null;;
+			m_localNetwork = null;
 			m_singleServer = null;
 		}
 

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using Opc;
 using Opc.Da;
-using OpcCom;
-using OpcXml;
-using System.Windows.Forms;
 namespace BelneLia.AlroNo
 {
     /// <summary>

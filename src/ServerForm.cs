@@ -1,8 +1,5 @@
-using System.Windows.Forms;
 using Opc;
 using Opc.Da;
-using URL = Opc.URL;
-using BelneLia.AlroNo;
 
 namespace BelneLia.AlroNo
 {

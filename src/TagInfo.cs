@@ -1,10 +1,6 @@
 using System;
 using Opc;
 using Opc.Da;
-using System.Windows.Forms;
-using OpcCom;
-using OpcXml;
-using BelneLia.AlroNo;
 
 namespace BelneLia.AlroNo
 {
