@@ -55,7 +55,7 @@ namespace BelneLia.AlroNo
             this.BrowseTV = new System.Windows.Forms.TreeView();
             this.PopupMenu = new System.Windows.Forms.ContextMenu();
             this.RefreshMI = new System.Windows.Forms.MenuItem();
-            this.SetLoginMI = new System.Windows.Forms.MenuItem();
+            this.AddServerMI = new System.Windows.Forms.MenuItem();
             this.SuspendLayout();
             // 
             // BrowseTV
@@ -76,7 +76,7 @@ namespace BelneLia.AlroNo
             // 
             this.PopupMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.RefreshMI,
-            this.SetLoginMI});
+            this.AddServerMI});
             // 
             // RefreshMI
             // 
@@ -84,11 +84,11 @@ namespace BelneLia.AlroNo
             this.RefreshMI.Text = "&Refresh";
             this.RefreshMI.Click += new System.EventHandler(this.RefreshMI_Click);
             // 
-            // SetLoginMI
+            // AddServerMI
             // 
-            this.SetLoginMI.Index = 1;
-            this.SetLoginMI.Text = "&Add/Connect Server...";
-            this.SetLoginMI.Click += new System.EventHandler(this.SetLoginMI_Click);
+            this.AddServerMI.Index = 1;
+            this.AddServerMI.Text = "&Add/Connect Server...";
+            this.AddServerMI.Click += new System.EventHandler(this.AddServerMI_Click);
             // 
             // BrowseTreeCtrl
             // 
@@ -154,11 +154,11 @@ namespace BelneLia.AlroNo
 
 				if (IsItemPropertyNode(node))
 				{
-					ItemProperty element = (ItemProperty)node.Tag;
+					ItemProperty property = (ItemProperty)node.Tag;
 
-					if (element.ItemName != null)
+					if (property.ItemName != null)
 					{
-						return new ItemIdentifier(element.ItemPath, element.ItemName);
+						return new ItemIdentifier(property.ItemPath, property.ItemName);
 					}
 				}
 
@@ -884,7 +884,7 @@ namespace BelneLia.AlroNo
 			BrowseTV.SelectedNode = selection;
 
 			RefreshMI.Enabled  = false;
-			SetLoginMI.Enabled = false;
+			AddServerMI.Enabled = false;
 
 			if (selection == m_localNetwork || IsHostNode(selection))
 			{
@@ -893,7 +893,7 @@ namespace BelneLia.AlroNo
 
 			if (selection == m_otherServers)
 			{
-				SetLoginMI.Enabled = true;
+				AddServerMI.Enabled = true;
 			}
 		}
 
@@ -942,7 +942,7 @@ namespace BelneLia.AlroNo
 		#endregion
 
 		#region Private Methods
-		private void SetLoginMI_Click(object sender, System.EventArgs e)
+		private void AddServerMI_Click(object sender, System.EventArgs e)
 		{
 			TreeNode selection = BrowseTV.SelectedNode;
 
@@ -1046,7 +1046,7 @@ namespace BelneLia.AlroNo
 		private System.Windows.Forms.TreeView BrowseTV;
 		private System.Windows.Forms.ContextMenu PopupMenu;
 		private System.Windows.Forms.MenuItem RefreshMI;
-		private System.Windows.Forms.MenuItem SetLoginMI;
+		private System.Windows.Forms.MenuItem AddServerMI;
 		#endregion
 	}
 }

@@ -51,7 +51,7 @@ namespace BelneLia.AlroNo
         }
 
         public static void Browse(Opc.Da.Server server, BrowseElement node,
-        BrowseFilters m_filters, List<BrowseElement> items)
+        BrowseFilters filters, List<BrowseElement> items)
         {
             // A null parent ID browses from the root of the server's address space.
             ItemIdentifier parentItemID = null;
@@ -65,7 +65,7 @@ namespace BelneLia.AlroNo
 
             // Each batch of children is read in turn until the server returns no continuation
             // position.
-            BrowseElement[] children = server.Browse(parentItemID, m_filters, out position);
+            BrowseElement[] children = server.Browse(parentItemID, filters, out position);
 
             while (children != null)
             {
@@ -81,7 +81,7 @@ namespace BelneLia.AlroNo
                     {
                         // Recursion depth follows the depth of the server's tree, and every leaf
                         // is appended to the shared list in browse order.
-                        Browse(server, child, m_filters, items);
+                        Browse(server, child, filters, items);
                     }
                 }
 
