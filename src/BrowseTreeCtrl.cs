@@ -167,7 +167,7 @@ namespace BelneLia.AlroNo
 		}
 
 		/// <summary>
-		/// Returns the credentials applicaple to the current node.
+		/// Returns the credentials applicable to the current node.
 		/// </summary>
 		public ConnectData SelectedConnectData
 		{
@@ -182,7 +182,7 @@ namespace BelneLia.AlroNo
 		public event ServerPicked_EventHandler ServerPicked;
 		
 		/// <summary>
-		/// Fires when an item is connected.
+		/// Fires when an item is selected.
 		/// </summary>
 		public event ItemPicked_EventHandler ItemPicked;
 		
@@ -898,7 +898,7 @@ namespace BelneLia.AlroNo
 		}
 
 		/// <summary>
-		/// Called when the the filters have changed.
+		/// Called when the filters have changed.
 		/// </summary>
 		private void OnBrowseFiltersChanged(BrowseFilters filters)
 		{

@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 namespace BelneLia.AlroNo
 {
 	/// <summary>
-	/// The persisted DR configuration data.
+	/// The persisted DX configuration data.
 	/// </summary>
 	[Serializable]
 	public class DXConfiguration

@@ -5,7 +5,7 @@ namespace BelneLia.AlroNo
 {
     #region Event Handler Definitions
     /// <summary>
-    /// eleement selected eventhandler.
+    /// element selected eventhandler.
     /// </summary>
     /// <param name="element">selected element.</param>
     public delegate void ElementSelected_EventHandler(BrowseElement element);
@@ -17,9 +17,9 @@ namespace BelneLia.AlroNo
     public delegate void ItemPicked_EventHandler(ItemIdentifier itemID);
 
     /// <summary>
-    /// server page eventhandler.
+    /// server picked eventhandler.
     /// </summary>
-    /// <param name="server">selected server page.</param>
+    /// <param name="server">selected server.</param>
     public delegate void ServerPicked_EventHandler(Opc.Server server);
     #endregion
 }

@@ -1,7 +1,7 @@
 namespace BelneLia.AlroNo
 {
     /// <summary>
-    /// used by o server specification.
+    /// Holds the specifications an OPC server can implement.
     /// </summary>
     public class ServerSpecification
     {

@@ -5,7 +5,7 @@ using Opc.Da;
 namespace BelneLia.AlroNo
 {
     /// <summary>
-    /// used by taginfo.
+    /// A tag's name, path and item properties, read from a browsed item.
     /// </summary>
     [Serializable]
     public class TagInfo
@@ -67,10 +67,10 @@ namespace BelneLia.AlroNo
         public object Timestamp { get; set; }
 
         /// <summary>
-        /// gets or sets the type of the clazz.
+        /// gets or sets the class type.
         /// </summary>
         /// <value>
-        /// the type of the clazz.
+        /// the class type.
         /// </value>
         public object ClassType { get; set; }
 
