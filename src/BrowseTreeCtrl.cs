@@ -883,12 +883,12 @@ namespace BelneLia.AlroNo
 			// and not on the previous selection.
 			BrowseTV.SelectedNode = selection;
 
-			RefreshMI.Enabled  = false;
+			RefreshMI.Enabled   = false;
 			AddServerMI.Enabled = false;
 
 			if (selection == m_localNetwork || IsHostNode(selection))
 			{
-				RefreshMI.Enabled  = true;
+				RefreshMI.Enabled   = true;
 			}		
 
 			if (selection == m_otherServers)
